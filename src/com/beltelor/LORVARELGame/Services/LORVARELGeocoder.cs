@@ -1,6 +1,5 @@
 using com.beltelor.LORVARELLib.Android;
 using com.beltelor.LORVARELLib.Android.Bindings.com.beltelor.tlplib;
-using com.beltelor.LORVARELLib.Android.Ex;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;

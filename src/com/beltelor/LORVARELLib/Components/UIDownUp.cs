@@ -1,4 +1,3 @@
-using com.beltelor.LORVARELLib.Data.collections;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.Logger;

@@ -1,6 +1,5 @@
 using com.beltelor.LORVARELLib.Data.typeclasses;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger.Adt;
 using com.beltelor.LORVARELLib.Reactive;
 
 namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {

@@ -4,7 +4,6 @@ using System.Linq;
 using com.beltelor.LORVARELLib.Data.typeclasses;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger.Adt;
 
 namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
   public static class HasAd_ {
@@ -36,7 +35,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     public override int GetHashCode() {
       unchecked {
         // unchecked lets the multiplication wrap on overflow instead of throwing.
-        return (hasAd.GetHashCode()*397) ^ (waterfall != null ? waterfall.GetHashCode() : 0);
+        return (hasAd.GetHashCode()*397) ^ (waterfall != null ? waterfall.Aggregate(0, (h, e) => h * 31 + e.GetHashCode()) : 0);
       }
     }
 
