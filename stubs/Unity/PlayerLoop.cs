@@ -47,6 +47,7 @@ namespace UnityEngine {
       Time.frameCount = 0;
       PlayerPrefs.values.Clear();
       AndroidJavaObject.reset();
+      BillingClient.BillingStore.reset();
     }
 
     internal static void destroyAfter(Object obj, float t) {

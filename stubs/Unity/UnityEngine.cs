@@ -155,6 +155,8 @@ namespace UnityEngine {
   public static class Application {
     public static RuntimePlatform platform = RuntimePlatform.LinuxEditor;
     public static bool isEditor = true;
+
+    public static void OpenURL(string url) { Console.WriteLine("[open] " + url); }
   }
 
   public static class SystemInfo {
@@ -197,10 +199,10 @@ namespace UnityEngine {
   /// <summary>Prints the name of each clip it plays.</summary>
   public class AudioSource : Behaviour {
     public AudioClip clip;
-    public bool isPlaying { get; private set; }
-    public void Play() { isPlaying = clip != null; if (clip != null) Console.WriteLine("[audio] " + clip.name); }
+    public bool loop;
+    public void Play() { if (clip != null) Console.WriteLine("[audio] " + clip.name + (loop ? " (loop)" : "")); }
     public void PlayOneShot(AudioClip c) { Console.WriteLine("[audio] " + c.name); }
-    public void Stop() { isPlaying = false; }
+    public void Stop() {}
   }
 
   [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute {}

@@ -2,28 +2,20 @@ using System;
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Data.events;
 using com.beltelor.LORVARELLib.Data.typeclasses;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Gui;
-using com.beltelor.LORVARELLib.Logger.events;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Components.UI;
 using Assets.Code.Models;
 using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.unity_iap;
 using Assets.Code.Analytics;
-using Assets.Code.Models.Extensions;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
-using Assets.Code.Screens.Forwarded;
-using Assets.Code.Screens.ImmutableData;
 using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Unity;
 using Object = UnityEngine.Object;
 
 namespace Assets.Code.Init {

@@ -7,7 +7,6 @@ using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Configuration;
 using Assets.Code.Screens.Events;
-using Assets.Code.Screens.Forwarded;
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 using com.beltelor.LORVARELGame.AdNetworks;

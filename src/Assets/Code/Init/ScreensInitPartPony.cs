@@ -3,11 +3,9 @@ using com.beltelor.LORVARELGame.Components.MouseCursor;
 using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Cars;
 using Assets.Code.Screens;
-using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.Lottery;
 using Assets.Code.Configuration;
 using Assets.Code.Screens.enums;
-using Assets.Code.Screens.Lottery.Deprecated;
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 

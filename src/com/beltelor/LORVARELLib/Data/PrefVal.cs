@@ -24,6 +24,9 @@ namespace com.beltelor.LORVARELLib.Data {
 
   public static class SerializedRW {
     public static readonly ISerializedRW<string> str = new LambdaRW<string>(s => s, s => s.some());
+    public static readonly ISerializedRW<int> integer = new LambdaRW<int>(
+      i => i.ToString(), s => { int i; return int.TryParse(s, out i) ? i.some() : F.none<int>(); }
+    );
     public static readonly ISerializedRW<bool> boolean = new LambdaRW<bool>(
       b => b ? "1" : "0", s => s == "1" ? true.some() : s == "0" ? false.some() : F.none<bool>()
     );

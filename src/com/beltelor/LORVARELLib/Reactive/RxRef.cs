@@ -32,6 +32,8 @@ namespace com.beltelor.LORVARELLib.Reactive {
       observer.OnNext(_value);
       return changes.Subscribe(observer);
     }
+
+    public override string ToString() { return "RxRef(" + _value + ")"; }
   }
 
   public static class RxRef {

@@ -46,7 +46,7 @@ namespace com.beltelor.LORVARELLib.Components.DebugConsole {
       foreach (var name in order) {
         var command = commands[name];
         var button = ViewBuilder.button(name, view.transform);
-        ViewBuilder.text("label", button.transform, command.label());
+        if (command.label != null) ViewBuilder.text("label", button.transform, command.label());
         button.onClick.subscribe(_ => {
           hide();
           var result = command.run();
@@ -75,10 +75,10 @@ namespace com.beltelor.LORVARELLib.Components.DebugConsole {
       console.add(name + "/" + commandName, label, run);
     }
 
-    public void register<A>(string commandName, Fn<A> run) { register(commandName, () => commandName, () => run()); }
+    public void register<A>(string commandName, Fn<A> run) { register(commandName, null, () => run()); }
 
     public void register(string commandName, Action run) {
-      register(commandName, () => commandName, () => {
+      register(commandName, null, () => {
         run();
         return null;
       });
