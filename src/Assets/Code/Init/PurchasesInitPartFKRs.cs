@@ -204,7 +204,7 @@ namespace Assets.Code.Init {
             AE_CarUnlockedByUser.Method.Coins, car.iapData.analyticsId
           )
         );
-      buyDialog(reportAnalytics, unlockCar, price, "unlock this car");
+      buyDialog(reportAnalytics, () => { unlockCar(); reportAnalytics(true); }, price, "unlock this car");
     }
 
     protected override void onBillingSupported(
@@ -260,12 +260,12 @@ namespace Assets.Code.Init {
                       f => {
                         gameCoins.viewCoins = gameCoins.savedCoins;
                         f.onComplete(_ => {
-                          // The handlers are copied before leaving the screen, because leaving it
-                          // runs the exit callback, which removes the waiting handler. The copy
-                          // still holds it, so the waiting check completes with the new balance.
+                          // The handlers run before leaving the screen, because leaving it runs the
+                          // exit callback, which removes the waiting handler and completes the wait
+                          // with false. So the waiting check completes with the new balance.
                           var afterBuyCoinsScreenPurchaseC = afterBuyCoinsScreenPurchase;
-                          sc.userClickedBack();
                           if (afterBuyCoinsScreenPurchaseC != null) afterBuyCoinsScreenPurchaseC();
+                          sc.userClickedBack();
                         });
                       }
                     );
