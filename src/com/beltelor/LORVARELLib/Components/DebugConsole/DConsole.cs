@@ -87,8 +87,6 @@ namespace com.beltelor.LORVARELLib.Components.DebugConsole {
 }
 
 namespace com.beltelor.LORVARELLib.Components.DebugConsole.ToggleControls {
-
-
   public static class ToggleExts {
     /// <summary>Shows the value in its label; a click flips it.</summary>
     public static void registerToggle(this DConsoleRegistrar r, string name, IRxRef<bool> rx) {
