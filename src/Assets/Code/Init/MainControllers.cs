@@ -72,14 +72,7 @@ namespace Assets.Code.Init {
     public GameEditorLORVARELAds(DialogFactory dialogFactory) : base(new AdTargetingData()) { this.dialogFactory = dialogFactory; }
 
     public override Option<RewardedVideo> showRewarded(string placement) {
-      return new RewardedVideo(Future<bool>.async(p => ModalDialog.run(
-        $"Editor rewarded video at {placement}",
-        F.these(
-          new ModalDialog.ButtonData("Watched", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(() => p.complete(true))),
-          new ModalDialog.ButtonData("Skipped", ModalDialog.ButtonColor.ORANGE, new ModalDialog.BA_Code(() => p.complete(false)))
-        ),
-        dialogFactory.pool, new ModalDialog.BA_Code(() => p.complete(false))
-      ))).some();
+      return new RewardedVideo(ModalDialog.ask($"Editor rewarded video at {placement}", "Watched", "Skipped", dialogFactory.pool)).some();
     }
   }
 

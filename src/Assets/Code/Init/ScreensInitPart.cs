@@ -147,7 +147,7 @@ namespace Assets.Code.Init {
             args.lorvarelXPromoConfig.future.onComplete(xpromo => {
                 foreach (var b in xpromo.buttons) {
                     var id = b.gridButtonSettings.bundleIdentifier;
-                    ViewBuilder.button(id, s.start.moreGames).onClick.subscribe(_ => Application.OpenURL("market://details?id=" + id));
+                    ViewBuilder.button(id, s.start.moreGames).onClick.subscribe(_ => RateUs.openStorePage(id));
                 }
             });
             s.worldSelect.worldClicked.subscribe(w => {

@@ -53,14 +53,12 @@ namespace Assets.Code.Models {
   /// <summary>Unlocked by default, by unlock-all, or once unlocked for good.</summary>
   public sealed class CarsSkinModel {
     public readonly CarBinding iapData;
-    readonly PrefVal<bool> unlocked;
     readonly IRxRef<bool> unlockedRx;
     public readonly IRxVal<bool> isUnlocked;
 
     public CarsSkinModel(CarBinding car, IRxVal<bool> unlockedAll) {
       iapData = car;
-      unlocked = PrefVal.player.boolean("car-unlocked-" + car.analyticsId, defaultValue: car.unlockedByDefault, save: true);
-      unlockedRx = unlocked.toRxRef();
+      unlockedRx = PrefVal.player.boolean("car-unlocked-" + car.analyticsId, defaultValue: car.unlockedByDefault, save: true).toRxRef();
       isUnlocked = RxVal.anyOf(SList4.create(unlockedAll, (IRxVal<bool>) unlockedRx));
     }
 
@@ -107,12 +105,23 @@ namespace Assets.Code.Models {
     }
   }
 
+  /// <summary>Something had once a day, kept as the day it was last had.</summary>
+  public sealed class OncePerDay {
+    readonly PrefVal<string> takenOn;
+    public OncePerDay(string key) { takenOn = PrefVal.player.create(key, "", SerializedRW.str); }
+
+    static string today { get { return DateTime.Today.ToString("yyyy-MM-dd"); } }
+    public bool available { get { return takenOn.value != today; } }
+    public void take() { takenOn.value = today; }
+    public void reset() { takenOn.value = ""; }
+  }
+
   /// <summary>One free box a day.</summary>
   public sealed class GameFreeBoxesModel {
-    readonly PrefVal<string> takenOn = PrefVal.player.create("free-box-taken-on", "", SerializedRW.str);
+    readonly OncePerDay box = new OncePerDay("free-box-taken-on");
 
-    public bool isFreeBoxAvailable { get { return takenOn.value != DateTime.Today.ToString("yyyy-MM-dd"); } }
-    public void take() { takenOn.value = DateTime.Today.ToString("yyyy-MM-dd"); }
+    public bool isFreeBoxAvailable { get { return box.available; } }
+    public void take() { box.take(); }
   }
 
   public sealed class FKRsStateModel {

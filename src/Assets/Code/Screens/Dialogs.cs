@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using com.beltelor.LORVARELLib.Components.UI;
+using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
@@ -83,6 +84,18 @@ namespace Assets.Code.Screens.Dialog {
       foreach (var b in buttons.thisValue.asEnum().Concat(buttons.thatValue.asEnum()))
         DialogPool.button(dialog, b.common.text, b.action.run);
       if (dismissable) DialogPool.button(dialog, "dismiss", dismiss.run);
+    }
+
+    /// <summary>Completes true with yes, false with no or a dismiss.</summary>
+    public static Future<bool> ask(string text, string yes, string no, DialogPool pool) {
+      return Future<bool>.async(p => run(
+        text,
+        F.these(
+          new ButtonData(yes, ButtonColor.GREEN, new BA_Code(() => p.complete(true))),
+          new ButtonData(no, ButtonColor.ORANGE, new BA_Code(() => p.complete(false)))
+        ),
+        pool, new BA_Code(() => p.complete(false))
+      ));
     }
   }
 

@@ -95,14 +95,7 @@ namespace Assets.Code.Screens.Coins {
 
     /// <summary>Completes true when the player wants more coins.</summary>
     public static Future<bool> notEnoughCoinsDialog(DialogFactory dialogFactory) {
-      return Future<bool>.async(p => ModalDialog.run(
-        "Not enough coins.\nGet more?",
-        F.these(
-          new ModalDialog.ButtonData("Yes", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(() => p.complete(true))),
-          new ModalDialog.ButtonData("No", ModalDialog.ButtonColor.ORANGE, new ModalDialog.BA_Code(() => p.complete(false)))
-        ),
-        dialogFactory.pool, new ModalDialog.BA_Code(() => p.complete(false))
-      ));
+      return ModalDialog.ask("Not enough coins.\nGet more?", "Yes", "No", dialogFactory.pool);
     }
 
     public static void notEnoughCoinsInfo(DialogFactory dialogFactory) { dialogFactory.createShortInfo("Not enough coins."); }
@@ -198,27 +191,25 @@ namespace Assets.Code.Daily {
   public sealed class DailyRewardsModel {
     readonly GameCoinsModel coins;
     readonly int reward;
-    readonly com.beltelor.LORVARELLib.Data.PrefVal<string> claimedOn =
-      com.beltelor.LORVARELLib.Data.PrefVal.player.create("daily-reward-claimed-on", "", com.beltelor.LORVARELLib.Data.SerializedRW.str);
+    readonly OncePerDay claimed = new OncePerDay("daily-reward-claimed-on");
 
     public DailyRewardsModel(GameCoinsModel coins, int reward) {
       this.coins = coins;
       this.reward = reward;
     }
 
-    static string today { get { return DateTime.Today.ToString("yyyy-MM-dd"); } }
-    public bool isDailyRewardAvailable { get { return claimedOn.value != today; } }
+    public bool isDailyRewardAvailable { get { return claimed.available; } }
     public string rewardText { get { return isDailyRewardAvailable ? $"Your daily reward: {reward} coins" : "Come back tomorrow!"; } }
 
     public void claim() {
       if (!isDailyRewardAvailable) return;
-      claimedOn.value = today;
+      claimed.take();
       coins.coins += reward;
     }
 
     public void registerDConsole(DConsoleRegistrar r, DailyRewards.Init screen, ScreenController sc) {
       r.register("available", () => isDailyRewardAvailable);
-      r.register("reset", () => claimedOn.value = "");
+      r.register("reset", claimed.reset);
       r.register("show", () => sc.changeScreen(screen.updateForChangeScreen(sc.active.value)));
     }
   }

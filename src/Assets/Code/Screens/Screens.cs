@@ -347,12 +347,14 @@ namespace Assets.Code.Screens {
       ViewBuilder.text("text", popup.transform, "Do you like the game? Rate us!");
       ViewBuilder.button("rate", popup.transform).onClick.subscribe(_ => {
         popup.SetActive(false);
-        Application.OpenURL("market://details?id=" + GeneratedBuildInfo.bundleIdentifier);
+        openStorePage(GeneratedBuildInfo.bundleIdentifier);
       });
       ViewBuilder.button("later", popup.transform).onClick.subscribe(_ => popup.SetActive(false));
       popup.SetActive(false);
     }
 
     public void show() { popup.SetActive(true); }
+
+    public static void openStorePage(string bundleIdentifier) { Application.OpenURL("market://details?id=" + bundleIdentifier); }
   }
 }
