@@ -16,15 +16,13 @@ namespace AdvancedInspector {
     public RangeValueAttribute(float min, float max) {}
   }
 
-  public enum HelpType { None, Info, Warning, Error }
+  public enum HelpType { None, Warning, Error }
 
   public class HelpItem {
     public HelpType Type { get; }
-    public string Message { get; }
 
     public HelpItem(HelpType type, string message) {
       Type = type;
-      Message = message;
     }
   }
 }

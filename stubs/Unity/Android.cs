@@ -13,8 +13,6 @@ namespace UnityEngine {
       this.method = method;
       this.args = args;
     }
-
-    public override string ToString() { return className + "#" + method + "(" + string.Join(", ", args) + ")"; }
   }
 
   public class AndroidJavaObject {

@@ -11,7 +11,6 @@ namespace UnityEngine {
     static readonly List<KeyValuePair<float, Object>> toDestroy = new List<KeyValuePair<float, Object>>();
 
     public static void frame(float deltaTime = 1f / 30) {
-      Time.deltaTime = deltaTime;
       Time.time += deltaTime;
       foreach (var d in toDestroy.Where(d => d.Key <= Time.time).ToList()) {
         toDestroy.Remove(d);
@@ -65,8 +64,7 @@ namespace UnityEngine {
     static void step(Coroutine c) {
       if (c.done) return;
       if (c.owner.destroyed) { c.done = true; return; }
-      if (Time.time < c.waitUntil || (c.waitFor != null && !c.waitFor.done)) return;
-      c.waitFor = null;
+      if (Time.time < c.waitUntil) return;
       while (c.stack.Count > 0) {
         var top = c.stack.Peek();
         if (!top.MoveNext()) { c.stack.Pop(); continue; }
@@ -75,7 +73,6 @@ namespace UnityEngine {
         if (nested != null) { c.stack.Push(nested); continue; }
         var wait = current as WaitForSeconds;
         if (wait != null) c.waitUntil = Time.time + wait.seconds;
-        c.waitFor = current as Coroutine;
         return;
       }
       c.done = true;

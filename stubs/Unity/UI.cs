@@ -13,7 +13,7 @@ namespace UnityEngine.EventSystems {
   public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
   public class PointerEventData {
-    public enum InputButton { Left, Right, Middle }
+    public enum InputButton { Left, Right }
     public InputButton button;
   }
 }

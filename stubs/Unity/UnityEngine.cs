@@ -129,7 +129,6 @@ namespace UnityEngine {
     internal readonly MonoBehaviour owner;
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal float waitUntil;
-    internal Coroutine waitFor;
     internal bool done;
 
     internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
@@ -145,7 +144,6 @@ namespace UnityEngine {
 
   public static class Time {
     public static float time { get; internal set; }
-    public static float deltaTime { get; internal set; }
     public static int frameCount { get; internal set; }
   }
 
@@ -172,7 +170,6 @@ namespace UnityEngine {
       return values.TryGetValue(key, out v) ? v : defaultValue;
     }
     public static void SetString(string key, string value) { values[key] = value; }
-    public static void DeleteKey(string key) { values.Remove(key); }
     public static void Save() {}
   }
 
@@ -180,12 +177,10 @@ namespace UnityEngine {
 
   public struct Vector2 {
     public float x, y;
-    public Vector2(float x, float y) { this.x = x; this.y = y; }
   }
 
   public struct Vector3 {
     public float x, y, z;
-    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
   }
 
   public class ScriptableObject : Object {

@@ -11,7 +11,7 @@ namespace UnityEngine {
 
   public class WWW {
     static readonly HttpClient client = new HttpClient();
-    readonly Task<string> task;
+    readonly Task task;
     public readonly string url;
 
     public WWW(string url, WWWForm form) {
@@ -19,14 +19,11 @@ namespace UnityEngine {
       task = send(url, form);
     }
 
-    static async Task<string> send(string url, WWWForm form) {
-      var response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
-      response.EnsureSuccessStatusCode();
-      return await response.Content.ReadAsStringAsync();
+    static async Task send(string url, WWWForm form) {
+      (await client.PostAsync(url, new FormUrlEncodedContent(form.fields))).EnsureSuccessStatusCode();
     }
 
     public bool isDone { get { return task.IsCompleted; } }
     public string error { get { return task.IsFaulted ? task.Exception.GetBaseException().Message : null; } }
-    public string text { get { return task.Status == TaskStatus.RanToCompletion ? task.Result : ""; } }
   }
 }

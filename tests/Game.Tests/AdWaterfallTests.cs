@@ -27,8 +27,6 @@ namespace Game.Tests {
       var report = AdFetchReport_.create(new LORVARELAnalytics(new ConsoleLog(), flurry), AdType.Rewarded);
       report(AdNetwork.AdMob, AdFetchReportState.NoFill);
       Assert.Equal(new[] { "LORVARELAds Ad Fetch:network=AdMob,type=Rewarded,state=NoFill" }, flurry.events);
-      // The no-op agent takes the same events and keeps none.
-      new LORVARELAnalytics(new ConsoleLog(), NoOpFlurryAgent.instance).report(new AnalyticsEvent("e", new Dictionary<string, string>()));
     }
 
     [Fact]

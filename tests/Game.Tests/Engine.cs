@@ -18,6 +18,7 @@ namespace Game.Tests {
 
     public static void reset() {
       PlayerLoop.reset();
+      com.beltelor.LORVARELGame.Analytics.AnalyticsOnTrigger.analytics = null;
       Application.platform = RuntimePlatform.Android;
       Application.isEditor = false;
       output = new StringWriter();

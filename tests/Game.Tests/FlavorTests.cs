@@ -29,7 +29,9 @@ namespace Game.Tests {
       Assert.Equal("Lottery", screen);
       Assert.Contains("You won", shown);
       Assert.False(active("lottery"));
-      click("back", "back", "lottery", "buy");
+      click("back");
+      Assert.Contains("Open a box for 50 coins", shown);
+      click("back", "lottery", "buy");
       Assert.Equal("BuyBox", screen);
       click("Yes");
       Assert.Equal("BuyCoins", screen);
@@ -49,6 +51,9 @@ namespace Game.Tests {
       Assert.Contains("Your daily reward: 50 coins", shown);
       click("claim");
       Assert.Equal("WorldSelect", screen);
+      click("back");
+      Assert.Equal("Start", screen);
+      click("play");
       Assert.Equal("50", PlayerPrefs.GetString("coins"));
       DConsole.instance.show();
       click("DailyRewards/reset");
@@ -92,6 +97,7 @@ namespace Game.Tests {
       click("unlockCar", "Yes");
       Assert.Contains("Car Unlocked By User(success=True, secondsRemaining=10, price=10", log);
       Assert.Equal("30", PlayerPrefs.GetString("coins"));
+      Assert.Contains("Bus\n", shown);
       PlayerLoop.run(181);
       click("back", "City");
       Assert.Contains("Police\n", shown);
@@ -108,6 +114,9 @@ namespace Game.Tests {
       PlayerLoop.run(1.5f);
       Assert.Contains("Coins: 630", shown);
       Assert.Equal("CarSelect", screen);
+      DConsole.instance.show();
+      click("InitializationController/somethingEverPurchased");
+      Assert.Contains("somethingEverPurchased = RxRef(True)", log);
     }
   }
 
@@ -123,7 +132,7 @@ namespace Game.Tests {
       BillingStore.paying = true;
       click("buyAll");
       Assert.Contains("Daisy\n", shown);
-      click("play", "Meadow");
+      click("play", "Meadow", "level 3", "win", "next");
       Assert.Equal("LevelSelect", screen);
     }
 
@@ -144,15 +153,20 @@ namespace Game.Tests {
     [Fact]
     public void fuel_per_level_and_next_level_info() {
       start(GameFlavor.Advanced);
-      click("play", "Desert", "Buggy", "level 1");
+      click("play", "Mountains");
+      Assert.False(active("buyWithCoins"));
+      click("back", "Desert", "Buggy", "level 1");
       Assert.Equal("Level_01", screen);
       click("lose", "back", "level 1", "win", "next");
       Assert.Equal("LevelSelect", screen);
       Assert.Contains("Fuel: 2", shown);
       Assert.Contains("Level 2", shown);
-      click("start", "lose", "back", "level 1", "lose", "back", "level 1");
+      click("level 3", "win", "next");
+      Assert.False(active("levelInfo"));
+      click("level 1", "win", "next", "start", "lose", "back", "level 1", "lose", "back", "level 1");
       Assert.Equal("LevelSelect", screen);
       Assert.True(active("refillPanel"));
+      Assert.Equal("0", PlayerPrefs.GetString("fuel"));
     }
 
     [Fact]

@@ -37,6 +37,8 @@ namespace Game.Tests {
       Assert.Equal("Some(GeocodeResult(pl))", newGeocoder().geocode().value.get.ToString());
       AndroidJavaObject.setAnswer("com.beltelor.tlplib.Bridge", "countryCodeFromLastKnownLocation", new Exception("no location"));
       Assert.True(newGeocoder().androidCountryCode.value.get.isNone);
+      AndroidJavaObject.setAnswer("android.telephony.TelephonyManager", "getNetworkCountryIso", "de");
+      Assert.Equal("Some(de)", newGeocoder().androidCountryCode.value.get.ToString());
       Application.platform = RuntimePlatform.LinuxPlayer;
       Assert.True(newGeocoder().androidCountryCode.value.get.isNone);
 

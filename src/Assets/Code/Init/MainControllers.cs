@@ -209,7 +209,7 @@ namespace Assets.Code.Init {
         .onComplete(rx => rx.subscribe(inShop => coinsView.buyButton.gameObject.SetActive(!inShop)));
       var part = new ScreensInitPartFKR(
         sArgs, data, config, state, coinsView, new LotteryScreen.Init(c.root, state, c.selectedWorld, config.coins.lottery),
-        buyCoins, new BuyBoxScreen.Init(c.root, c.eventStream, config.coins.lottery.boxPrice),
+        buyCoins, new BuyBoxScreen.Init(c.root, c.eventStream, config.coins.lottery.boxPrice, state.gameFreeBoxes),
         new DailyRewards.Init(c.root, state.dailyRewardsModel, c.eventStream), inBuyScreen, new BuyBoxButton.Init(c.root)
       );
       c.init(part);

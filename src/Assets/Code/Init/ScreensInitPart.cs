@@ -186,11 +186,14 @@ namespace Assets.Code.Init {
         /// <summary>True when the event was handled.</summary>
         protected virtual bool handleScreenEvent(ScreenEvent evt) {
             var change = evt as ScreenEventChangeToScreen;
-            if (change != null) sc.changeScreen(change.screen);
+            if (change != null && change.replace) sc.replaceScreen(change.screen);
+            else if (change != null) sc.changeScreen(change.screen);
             return change != null;
         }
 
+        /// <summary>After the world's last level, back to its level select.</summary>
         protected virtual void nextLevel() {
+            if (selectedLevelNumber.value >= screens.levelSelect.value.levels) { sc.realBack(); return; }
             selectedLevelNumber = selectedLevelNumber.next;
             loadSelectedLevel();
         }

@@ -192,7 +192,7 @@ namespace Assets.Code.Models {
 
     public AdvancedGameModel(AdvancedSettings settings, DataForGameTypeAdvanced data) {
       this.settings = settings;
-      fuel = RxRef.a(settings.maxFuel);
+      fuel = PrefVal.player.create("fuel", settings.maxFuel, SerializedRW.integer).toRxRef();
     }
 
     public bool rewardFuelOnWin { get { return settings.rewardFuelOnWin; } }

@@ -81,12 +81,16 @@ namespace Assets.Code.Screens.Coins {
     public sealed class Init : ScreenView {
       readonly Text info;
       readonly int price;
+      readonly GameFreeBoxesModel freeBoxes;
 
-      public Init(Transform parent, Subject<ScreenEvent> events, int price) : base(ScreensEnum.BuyBox, parent) {
+      public Init(Transform parent, Subject<ScreenEvent> events, int price, GameFreeBoxesModel freeBoxes) : base(ScreensEnum.BuyBox, parent) {
         this.price = price;
+        this.freeBoxes = freeBoxes;
         info = text("info");
         button("buy").subscribe(_ => events.push(new ScreenEventBuyBoxClicked()));
       }
+
+      public override void onEnter() { showAnimated(transform, freeBoxes.isFreeBoxAvailable); }
 
       public void showAnimated(Transform from, bool freeBox) {
         info.text = freeBox ? "A free box is waiting!" : $"Open a box for {price} coins";
@@ -226,7 +230,7 @@ namespace Assets.Code.Daily {
         info = text("info");
         button("claim").subscribe(_ => {
           model.claim();
-          events.push(new ScreenEventChangeToScreen(next));
+          events.push(new ScreenEventChangeToScreen(next, replace: true));
         });
       }
 
@@ -311,7 +315,11 @@ namespace Assets.Code.Screens {
       public void showRefillPanel() { refillPanel.SetActive(true); }
       public void hideRefillPanel() { refillPanel.SetActive(false); }
 
+      public override void onEnter() { levelInfo.SetActive(false); }
+
+      /// <summary>Past the world's last level there is no panel to show.</summary>
       public void showLevelInfoPanel(LevelNumber level) {
+        if (level.value > levels) return;
         infoLevel = level;
         levelInfoText.text = level.ToString();
         levelInfo.SetActive(true);

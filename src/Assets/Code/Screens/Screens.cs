@@ -11,6 +11,7 @@ using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELLib.Components.UI;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.dispose;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -47,7 +48,13 @@ namespace Assets.Code.Screens.Events {
 
   public sealed class ScreenEventChangeToScreen : ScreenEvent {
     public readonly IUsableScreen screen;
-    public ScreenEventChangeToScreen(IUsableScreen screen) { this.screen = screen; }
+    /// <summary>The new screen takes the place of the active one, with no way back to it.</summary>
+    public readonly bool replace;
+
+    public ScreenEventChangeToScreen(IUsableScreen screen, bool replace = false) {
+      this.screen = screen;
+      this.replace = replace;
+    }
   }
 
   public sealed class AE_UIButtonClick : AnalyticsEvent {
@@ -216,6 +223,7 @@ namespace Assets.Code.Screens {
       watchVideo = button("watchVideo");
       buyWithCoins = ViewBuilder.button("buyWithCoins", transform);
       coinPrice = ViewBuilder.text("coinPrice", buyWithCoins.transform);
+      buyWithCoins.gameObject.SetActive(false);
     }
   }
 
@@ -238,6 +246,7 @@ namespace Assets.Code.Screens {
     public sealed class Init : ScreenView {
       readonly IRxVal<WorldModel> world;
       readonly Transform cars;
+      readonly DisposableTracker labels = new DisposableTracker();
       public readonly Subject<CarsSkinModel> carClicked = new Subject<CarsSkinModel>();
       public readonly CarUnlocksData carUnlocksData;
 
@@ -253,9 +262,11 @@ namespace Assets.Code.Screens {
 
       public override void onEnter() {
         for (var i = cars.childCount - 1; i >= 0; i--) UnityEngine.Object.Destroy(cars.GetChild(i).gameObject);
+        labels.Dispose();
         foreach (var car in world.value.carsSkinModels) {
           var b = ViewBuilder.button(car.iapData.name, cars);
-          ViewBuilder.text("label", b.transform, car.iapData.name + (car.isUnlocked.value ? "" : " (locked)"));
+          var label = ViewBuilder.text("label", b.transform);
+          labels.track(car.isUnlocked.subscribe(unlocked => label.text = car.iapData.name + (unlocked ? "" : " (locked)")));
           b.onClick.subscribe(_ => { if (car.isUnlocked.value) carClicked.push(car); });
         }
       }
@@ -265,8 +276,10 @@ namespace Assets.Code.Screens {
   public static class LevelSelectScreen {
     public class Init : ScreenView {
       public readonly Subject<LevelNumber> levelStart = new Subject<LevelNumber>();
+      public readonly int levels;
 
       public Init(Transform parent, int levels) : base(ScreensEnum.LevelSelect, parent) {
+        this.levels = levels;
         for (var i = 1; i <= levels; i++) {
           var n = new LevelNumber(i);
           button("level " + i).subscribe(_ => levelStart.push(n));

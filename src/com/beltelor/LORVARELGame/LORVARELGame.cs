@@ -19,7 +19,7 @@ namespace com.beltelor.LORVARELGame {
   public interface ITLPIAB {
     /// <summary>Completes with None when billing is not set up or not supported.</summary>
     Future<Option<ITLPSupportedIAB>> billingSupported { get; }
-    /// <summary>True once any of the product's SKUs is owned.</summary>
+    /// <summary>True once any of the product's SKUs is owned or was bought.</summary>
     IRxVal<bool> purchaseState(SweetPricingIAP iap);
   }
 
@@ -86,7 +86,7 @@ namespace com.beltelor.LORVARELGame {
 
     public Future<bool> purchase(PurchaseOrder order) {
       return Future<bool>.async(p => BillingStore.purchase(order.sku, paid => {
-        if (paid && !order.consumable) ownedRx(order.sku).value = true;
+        if (paid) ownedRx(order.sku).value = true;
         p.complete(paid);
       }));
     }

@@ -27,7 +27,10 @@ namespace com.beltelor.LORVARELLib.Android {
     readonly AndroidJavaObject java;
     public TelephonyManager(AndroidJavaObject java) { this.java = java; }
 
-    /// <summary>The SIM's country code, None when the phone gives none.</summary>
-    public Option<string> phoneCountryIso { get { return java.Call<string>("getSimCountryIso").nonEmptyOpt(); } }
+    /// <summary>The SIM's country code, else the network's; None when the phone gives neither.</summary>
+    public Option<string> phoneCountryIso { get {
+      return java.Call<string>("getSimCountryIso").nonEmptyOpt()
+        .fold(() => java.Call<string>("getNetworkCountryIso").nonEmptyOpt(), c => c.some());
+    } }
   }
 }

@@ -4,14 +4,9 @@ using System.Linq;
 using com.beltelor.LORVARELLib.Functional;
 
 namespace com.beltelor.LORVARELLib.Reactive {
-  public interface ISubscription : IDisposable {
-    bool isSubscribed { get; }
-  }
-
-  public sealed class Subscription : ISubscription {
+  public sealed class Subscription : IDisposable {
     Action onUnsubscribe;
     public Subscription(Action onUnsubscribe) { this.onUnsubscribe = onUnsubscribe; }
-    public bool isSubscribed { get { return onUnsubscribe != null; } }
 
     public void Dispose() {
       var a = onUnsubscribe;
@@ -49,7 +44,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
   }
 
   public static class ObservableExts {
-    public static ISubscription subscribe<A>(this IObservable<A> obs, Act<A> onNext) {
+    public static IDisposable subscribe<A>(this IObservable<A> obs, Act<A> onNext) {
       var d = obs.Subscribe(new ActObserver<A>(onNext));
       return new Subscription(d.Dispose);
     }
@@ -61,7 +56,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
     /// <summary>Follows the stream of the latest value only.</summary>
     public static IObservable<B> flatMap<A, B>(this IObservable<A> obs, Fn<A, IObservable<B>> f) {
       return new AnonObservable<B>(o => {
-        ISubscription inner = null;
+        IDisposable inner = null;
         var outer = obs.subscribe(a => {
           if (inner != null) inner.Dispose();
           inner = f(a).subscribe(o.OnNext);

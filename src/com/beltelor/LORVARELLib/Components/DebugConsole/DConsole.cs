@@ -27,8 +27,6 @@ namespace com.beltelor.LORVARELLib.Components.DebugConsole {
 
     DConsole() {}
 
-    public bool isShown { get { return view != null && view.activeInHierarchy; } }
-
     public DConsoleRegistrar registrarFor(string name) { return new DConsoleRegistrar(this, name); }
 
     /// <summary>A command registered again under the same name replaces the earlier one.</summary>
