@@ -45,8 +45,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
 
   public static class ObservableExts {
     public static IDisposable subscribe<A>(this IObservable<A> obs, Act<A> onNext) {
-      var d = obs.Subscribe(new ActObserver<A>(onNext));
-      return new Subscription(d.Dispose);
+      return obs.Subscribe(new ActObserver<A>(onNext));
     }
 
     public static IObservable<B> map<A, B>(this IObservable<A> obs, Fn<A, B> f) {
