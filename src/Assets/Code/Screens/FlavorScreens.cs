@@ -263,8 +263,7 @@ namespace Assets.Code.Screens {
         var selected = text("selected");
         foreach (var item in items) {
           var b = ViewBuilder.button(item.iapData.name, transform);
-          var label = ViewBuilder.text("label", b.transform);
-          item.isUnlocked.subscribe(u => label.text = item.iapData.name + (u ? "" : " (locked)"));
+          lockLabel(b.transform, item.iapData.name, item.isUnlocked);
           b.onClick.subscribe(_ => {
             if (item.isUnlocked.value) selected.text = "Selected: " + item.iapData.name;
             else lockedItemClick.push(item);

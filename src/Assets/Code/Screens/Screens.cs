@@ -98,6 +98,12 @@ namespace Assets.Code.Screens {
     protected IObservable<Unit> button(string name) { return ViewBuilder.button(name, transform).onClick; }
     protected Text text(string name, string s = "") { return ViewBuilder.text(name, transform, s); }
 
+    /// <summary>A button's label: its name, marked while it is locked.</summary>
+    protected static IDisposable lockLabel(Transform button, string name, IRxVal<bool> isUnlocked) {
+      var label = ViewBuilder.text("label", button);
+      return isUnlocked.subscribe(unlocked => label.text = name + (unlocked ? "" : " (locked)"));
+    }
+
     /// <summary>Called when the screen becomes active, and when it is left for good.</summary>
     public virtual void onEnter() {}
     public virtual void onExit() {}
@@ -205,8 +211,7 @@ namespace Assets.Code.Screens {
     public WorldSelectScreen(Transform parent, ImmutableArray<WorldModel> worlds) : base(ScreensEnum.WorldSelect, parent) {
       foreach (var w in worlds) {
         var b = ViewBuilder.button(w.name, transform);
-        var label = ViewBuilder.text("label", b.transform);
-        w.isUnlocked.subscribe(unlocked => label.text = w.name + (unlocked ? "" : " (locked)"));
+        lockLabel(b.transform, w.name, w.isUnlocked);
         b.onClick.subscribe(_ => worldClicked.push(w));
       }
     }
@@ -265,8 +270,7 @@ namespace Assets.Code.Screens {
         labels.Dispose();
         foreach (var car in world.value.carsSkinModels) {
           var b = ViewBuilder.button(car.iapData.name, cars);
-          var label = ViewBuilder.text("label", b.transform);
-          labels.track(car.isUnlocked.subscribe(unlocked => label.text = car.iapData.name + (unlocked ? "" : " (locked)")));
+          labels.track(lockLabel(b.transform, car.iapData.name, car.isUnlocked));
           b.onClick.subscribe(_ => { if (car.isUnlocked.value) carClicked.push(car); });
         }
       }
