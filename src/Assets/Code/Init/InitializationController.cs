@@ -144,7 +144,7 @@ namespace Assets.Code.Init {
         }
 
         var additionalSomethingEverPurchasedRx = RxVal.anyOf(additionalSomethingEverPurchased);
-        var mc = new ModelsInitPart(
+        var models = new ModelsInitPart(
           gameData, tlpgame.iab, additionalSomethingEverPurchasedRx, tlpgame.analytics,
           timing, sweetPricing.variant
         );
@@ -154,7 +154,7 @@ namespace Assets.Code.Init {
         DConsole.instance.onShow += dc => {
           var register = dc.registrarFor(nameof(InitializationController));
           register.registerToggle("purchasedAll", purchasedAll);
-          register.register("somethingEverPurchased", () => mc.somethingEverPurchased);
+          register.register("somethingEverPurchased", () => models.somethingEverPurchased);
         };
 
         // Also ads require dialog, and it needs to be general in nature.
@@ -171,7 +171,7 @@ namespace Assets.Code.Init {
         var ads     = parseConfigsStage.initLORVARELAds(
           tlpgame, timing.some(), Application.isEditor.opt<LORVARELAds>(() => new GameEditorLORVARELAds(dialogFactory)), 
           new AdTargetingData(gender, playerAge),
-          log, tlpgame.analytics, mc.somethingEverPurchased.value
+          log, tlpgame.analytics, models.somethingEverPurchased.value
         );
         var gameConfigCommon = parseConfigsStage.immediateConfigs.gameCommon;
         var gameConfig = parseConfigsStage.immediateConfigs.game;
@@ -199,12 +199,12 @@ namespace Assets.Code.Init {
           eventStream,
           new MainControllerCommonArgs(
             stageReporting, gameData, main.background, main.menuTerrain,
-            main.backgroundAudio, mc, canvasCamera, controllerMouseCursor, cmcInScreens,
+            main.backgroundAudio, models, canvasCamera, controllerMouseCursor, cmcInScreens,
             dataCollectionAllowed,
             gyroBackgroundParent: main.gyroBackgroundParent
           ),
           sweetPricing,
-          mc.somethingEverPurchased,
+          models.somethingEverPurchased,
           ignoreBackClicks
         );
 

@@ -99,16 +99,16 @@ namespace Assets.Code.Init {
 
       // All voice-over wiring is skipped when the game data has no voice-over set.
       foreach (var sounds in gameData.voiceOver) {
-        foreach (var lfswc in F.opt(screens.levelFinished.value as LevelFinishedScreenWithCoins.Init)) {
+        foreach (var levelFinishedWithCoins in F.opt(screens.levelFinished.value as LevelFinishedScreenWithCoins.Init)) {
           // One sequence is shared by the box shown and box opened sounds on the level finished
           // screen.
           var sequence = new SoundSequence();
-          lfswc.onBoxShown.subscribe(_ => {
+          levelFinishedWithCoins.onBoxShown.subscribe(_ => {
             foreach (var s in sounds.boxShownSound)
               sequence.play(s);
           });
 
-          lfswc.onBoxOpened.subscribe(
+          levelFinishedWithCoins.onBoxOpened.subscribe(
             _ => {
               // The left outcome plays the won car sound and the right one the won coins sound;
               // either may be empty.

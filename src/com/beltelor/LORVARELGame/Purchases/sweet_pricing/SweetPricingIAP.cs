@@ -49,7 +49,7 @@ namespace com.beltelor.LORVARELGame.Purchases.sweet_pricing {
       );
     }
 
-    public SPSku skuForCurrentPlatfrom(Option<Variant> variant) => 
+    public SPSku skuForCurrentPlatform(Option<Variant> variant) => 
       skuForPlatform(Application.platform, variant);
 
     /// <summary>

@@ -91,8 +91,8 @@ namespace com.beltelor.LORVARELGame.Vendor.SentryAndroid {
         foreach (var user in sendData.userOpt) setUser(user);
         // Runs once per error. Dynamic tags and extras are built fresh on each call, then filled
         // by the extra-data hooks. A missing culprit is sent as "unknown".
-        return __data => {
-          var data = new SentryAPI.ErrorData(__data);
+        return logEvent => {
+          var data = new SentryAPI.ErrorData(logEvent);
           var tags = SentryAPI.dynamicTags();
           sendData.addExtraData.addTagsToDictionary(tags);
           var extras = new Dictionary<string, string>();
