@@ -169,7 +169,7 @@ namespace com.beltelor.LORVARELGame.Purchases {
     int _extraAmount;
     public int extraAmount => _extraAmount;
     /// <summary>
-    /// Base amount plus bonus, e.g. 100 + 20 gives 220... rather 120 in total.
+    /// Base amount plus bonus, e.g. 100 + 20 gives 120 in total.
     /// </summary>
     public override int totalAmount => amount + extraAmount;
   }
