@@ -62,7 +62,7 @@ namespace Assets.Code.Init {
       // supplied.
       var sweetPricing = SweetPricingInit.create(log, sweetPricingAppKeyOpt, sweetPricingStoreIdOpt, (_log, key) => {
         var keyValues =
-          new System.Collections.Generic.Dictionary<string, string> {
+          new Dictionary<string, string> {
             { "device_model", SystemInfo.deviceModel }
           };
         // deviceGeocoding is an Option, so this loop adds "country" at most once and

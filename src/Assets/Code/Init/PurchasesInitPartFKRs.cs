@@ -92,9 +92,7 @@ namespace Assets.Code.Init {
         // Every new car select init drops the subscriptions made for the previous one, so clicks
         // are never handled twice.
         carUnlocksSubscriptions.Dispose();
-        var carUnlocksOptEnum = carUnlocksOpt.GetEnumerator();
-        while (carUnlocksOptEnum.MoveNext()) {
-          var carUnlocks = carUnlocksOptEnum.Current;
+        foreach (var carUnlocks in carUnlocksOpt) {
           carUnlocksSubscriptions.track(carUnlocks.unlockAllContent.subscribe(buyAllClickedWithCarUnlocks));
           carUnlocksSubscriptions.track(
             carUnlocks.unlockCarWithCoins.subscribe(
@@ -103,10 +101,7 @@ namespace Assets.Code.Init {
                 // The price and the car are read when the button is clicked, not when the
                 // subscription is made, so they match the timer shown at that moment.
                 var unlockTimerToZeroPrice = carUnlocksController.currentPrice;
-                var currentUnlockableCarOpt = carUnlocks.currentUnlockableCar;
-                var currentUnlockableCarOptEnum = currentUnlockableCarOpt.GetEnumerator();
-                while (currentUnlockableCarOptEnum.MoveNext()) {
-                  var car = currentUnlockableCarOptEnum.Current;
+                foreach (var car in carUnlocks.currentUnlockableCar) {
                   checkIfItIsPossibleToBuyWithCoinsAndOfferMoreCoinsIfNot(
                     unlockTimerToZeroPrice, "buying_unlock_timer", car.iapData.analyticsId).onComplete(
                     enoughCoins => {
@@ -263,8 +258,7 @@ namespace Assets.Code.Init {
                           // The handlers run before leaving the screen, because leaving it runs the
                           // exit callback, which removes the waiting handler and completes the wait
                           // with false. So the waiting check completes with the new balance.
-                          var afterBuyCoinsScreenPurchaseC = afterBuyCoinsScreenPurchase;
-                          if (afterBuyCoinsScreenPurchaseC != null) afterBuyCoinsScreenPurchaseC();
+                          afterBuyCoinsScreenPurchase?.Invoke();
                           sc.userClickedBack();
                         });
                       }
@@ -278,8 +272,7 @@ namespace Assets.Code.Init {
       lorvarelIab.billingSupported.onComplete(iabSupportedOpt => {
         // The buy-all flow only starts if billing turns out to be supported. Otherwise the click
         // does nothing.
-        var optionEnumerator = iabSupportedOpt.GetEnumerator();
-        while(optionEnumerator.MoveNext()) buyAllClicked(optionEnumerator.Current);
+        foreach (var iab in iabSupportedOpt) buyAllClicked(iab);
       });
   }
 }

@@ -7,6 +7,7 @@ using com.beltelor.LORVARELGame.Components.MouseCursor;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Purchases;
+using com.beltelor.LORVARELGame.sweet_pricing;
 using com.beltelor.LORVARELLib.Components.UI;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
@@ -50,12 +51,12 @@ namespace Assets.Code.Init {
     /// Pricing agent plus a lazily fetched price variant for purchase orders.
     /// </summary>
     public struct SweetPricingInit {
-        public readonly com.beltelor.LORVARELGame.sweet_pricing.ISweetPricing agent;
-        public readonly LazyVal<Option<com.beltelor.LORVARELGame.sweet_pricing.Variant>> variant;
+        public readonly ISweetPricing agent;
+        public readonly LazyVal<Option<Variant>> variant;
 
         SweetPricingInit(
-            com.beltelor.LORVARELGame.sweet_pricing.ISweetPricing agent,
-            LazyVal<Option<com.beltelor.LORVARELGame.sweet_pricing.Variant>> variant
+            ISweetPricing agent,
+            LazyVal<Option<Variant>> variant
         ) {
             this.agent = agent;
             this.variant = variant;
@@ -67,9 +68,9 @@ namespace Assets.Code.Init {
         /// </summary>
         public static SweetPricingInit create(
             ILog log,
-            Option<com.beltelor.LORVARELGame.sweet_pricing.AppKey> appKeyOpt,
-            Option<com.beltelor.LORVARELGame.sweet_pricing.StoreId> storeIdOpt,
-            Fn<ILog, com.beltelor.LORVARELGame.sweet_pricing.AppKey, com.beltelor.LORVARELGame.sweet_pricing.ISweetPricing> createAgent
+            Option<AppKey> appKeyOpt,
+            Option<StoreId> storeIdOpt,
+            Fn<ILog, AppKey, ISweetPricing> createAgent
         ) {
             log = log.withScope("SweetPricing>");
 
@@ -95,8 +96,8 @@ namespace Assets.Code.Init {
 
         static SweetPricingInit createNoOp(ILog log) =>
             new SweetPricingInit(
-                new com.beltelor.LORVARELGame.sweet_pricing.SweetPricingNoOp(log),
-                F.lazy(Option<com.beltelor.LORVARELGame.sweet_pricing.Variant>.None)
+                new SweetPricingNoOp(log),
+                F.lazy(Option<Variant>.None)
             );
     }
 

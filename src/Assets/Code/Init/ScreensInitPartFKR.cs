@@ -191,7 +191,7 @@ namespace Assets.Code.Init {
 
       // The lottery button needs a screen from the config list and at least one still-locked car
       // in the selected world.
-      var hasAvailableCars = selectedWorld.value.carsSkinModels.Where(c => !c.isUnlocked.value).ToList().Count > 0;
+      var hasAvailableCars = selectedWorld.value.carsSkinModels.Any(c => !c.isUnlocked.value);
       var showCoinButton = screen.isScreenNameInList(screensToShowBuyBoxButton) && hasAvailableCars;
       lotteryButton.setActive(showCoinButton);
       backButton.gameObject.SetActive(screen.backButtonEnabled(gameFlavor));

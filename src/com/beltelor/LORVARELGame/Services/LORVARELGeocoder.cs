@@ -24,24 +24,21 @@ namespace com.beltelor.LORVARELGame.Services {
   public class LORVARELGeocoder : ITLPGeocoder {
     public static readonly ITLPGeocoder instance = new LORVARELGeocoder();
     private LORVARELGeocoder() {
-      Future<Option<string>> sh;
       // Non-Android platforms complete at once with None instead of querying device services.
       if (Application.platform != RuntimePlatform.Android) 
-        sh = Future.successful(F.none<string>());
+        androidCountryCode = Future.successful(F.none<string>());
       else {
         var countryOpt = 
           AndroidActivity.current.telephonyManager
           .phoneCountryIso;
         // Uses the SIM or network country first and only falls back to last known location when
         // that is absent; a failed location lookup also becomes None.
-        sh = countryOpt.fold(
+        androidCountryCode = countryOpt.fold(
           () => LORVARELBridge.countryCodeFromLastKnownLocation
             .map(_ => _.rightValue.flatten()),
           country => Future.successful(country.some())
         );
       }
-
-      androidCountryCode = sh;
     }
 
     public Future<Option<string>> androidCountryCode { get; }

@@ -13,15 +13,15 @@ namespace com.beltelor.LORVARELGame.Vendor {
     public static WWW sendPing(SentryAPI.DSN dsn, string app, VersionNumber version, ILog log) {
       var url = dsn.reportingUrl;
       // Only the scheme, host and port are kept, so any path in the DSN is dropped.
-      var urlStr = string.Format("{0}://{1}:{2}/ping", url.Scheme, url.Host, url.Port);
+      var urlStr = $"{url.Scheme}://{url.Host}:{url.Port}/ping";
       var form = new WWWForm();
       form.AddField("app", app);
       form.AddField("platform", Application.platform.ToString());
       form.AddField("version", version.withSeparator('.').asString);
       // Guarded so the message is only formatted when debug logging is on.
-      if (log.isDebug()) log.debug(string.Format("{0}#{1} to {2} with {3} ({4})", "SentryAppAggregator", "sendPing", urlStr, app, version));
+      if (log.isDebug()) log.debug($"{nameof(SentryAppAggregator)}#{nameof(sendPing)} to {urlStr} with {app} ({version})");
       var www = new WWW(urlStr, form);
-      www.trackWWWSend("SentryAppAggregator", form);
+      www.trackWWWSend(nameof(SentryAppAggregator), form);
       return www;
     }
   }

@@ -13,8 +13,7 @@ namespace com.beltelor.LORVARELGame.beltarix {
     /// Returns a future already completed with None, so callers never receive an API here.
     /// </summary>
     public static Future<Option<IBeltarixApi>> init(bool isFirstSession) {
-      Future<Option<IBeltarixApi>> api = Future<Option<IBeltarixApi>>.successful(F.none<IBeltarixApi>());
-      return api;
+      return Future<Option<IBeltarixApi>>.successful(F.none<IBeltarixApi>());
     }
 
     public struct AdCloseResult {

@@ -35,7 +35,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     }
 
     public override string ToString() {
-      return string.Format("{0}({1})", "AdNetworkPriority", priority);
+      return $"{nameof(AdNetworkPriority)}({priority})";
     }
   }
 }

@@ -36,7 +36,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     }
 
     public override string ToString() {
-      return "AdWaterfallEntry" + "[" + init.network + ", " + state + "]";
+      return $"AdWaterfallEntry[{init.network}, {state}]";
     }
   }
 }

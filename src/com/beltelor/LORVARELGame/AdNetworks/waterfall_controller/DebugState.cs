@@ -55,7 +55,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
 
     public override string ToString() {
       // Prints one waterfall entry per line.
-      return string.Format("{0}[\n{1}: {2},\n{3}\n]", "DebugState", "hasAd", hasAd, waterfall.mkStringEnum("\n"));
+      return $"DebugState[\n{nameof(hasAd)}: {hasAd},\n{waterfall.mkStringEnum("\n")}\n]";
     }
   }
 }

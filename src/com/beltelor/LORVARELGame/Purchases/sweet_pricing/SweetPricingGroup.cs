@@ -54,9 +54,9 @@ namespace com.beltelor.LORVARELGame.Purchases.sweet_pricing {
     /// </summary>
     public IEnumerable<SkuAndPrice> allSkus(SkuAndPrice defaultValue) {
       return defaultValue.Yield().Concat(
-        pricePoints.Select(pricePoint => 
-          new {pricePoint, sku = transformSku(defaultValue.sku, pricePoint.productSku)}
-        ).Select(a => new SkuAndPrice(a.sku, a.pricePoint.price))
+        pricePoints.Select(pricePoint =>
+          new SkuAndPrice(transformSku(defaultValue.sku, pricePoint.productSku), pricePoint.price)
+        )
       );
     }
 
